@@ -1,0 +1,9 @@
+namespace HotelBookingEngine
+{
+    public enum AmountPercentTypeBasisType
+    {
+        FlatRate,
+        NightsBasis,
+        Percent
+    }
+}

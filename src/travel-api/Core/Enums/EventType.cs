@@ -1,0 +1,11 @@
+namespace Core
+{
+    public enum EventType
+    {
+        SearchHotel,
+        GetRoom,
+        CheckRates,
+        BookHotel,
+        CancelHotel
+    }
+}

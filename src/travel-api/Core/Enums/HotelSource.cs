@@ -1,0 +1,7 @@
+namespace HotelBookingEngine
+{
+    public enum HotelSource
+    {
+        TL = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace HotelBookingEngine
+{
+    public class Accommodation
+    {
+        public string RoomTypeCode { get; set; }
+    }
+}

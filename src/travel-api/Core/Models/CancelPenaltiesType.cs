@@ -1,0 +1,7 @@
+namespace HotelBookingEngine
+{
+    public class CancelPenaltiesType
+    {
+        public CancelPenaltyType[] CancelPenalties { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace HotelBookingEngine
+{
+    public class Filter
+    {
+        public string Meals { get; set; }
+        public string HotelRating { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace HotelBookingEngine
+{
+    public class Guest
+    {
+        public string Title { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace HotelBookingEngine
+{
+    public class HotelRef
+    {
+        public string HotelId { get; set; }
+    }
+}

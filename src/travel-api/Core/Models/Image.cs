@@ -1,0 +1,6 @@
+namespace HotelBookingEngine
+{
+    public class Image
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace HotelBookingEngine
+{
+    public class RoomStayCandidatesType
+    {
+        public List<GuestCount> GuestCounts { get; set; }
+    }
+}
