@@ -858,7 +858,7 @@ namespace HotelSources
             string result = string.Empty;
             try
             {
-                if (CheckRatesRequest.GeneralInfo.RequestedCurrency != "GBP" && CheckRatesRequest.GeneralInfo.RequestedCurrency != "USD" && CheckRatesRequest.GeneralInfo.RequestedCurrency != "EUR")
+                if (CheckRatesRequest.GeneralInfo.RequestedCurrency != "GBP" && CheckRatesRequest.GeneralInfo.RequestedCurrency != "USD" && CheckRatesRequest.GeneralInfo.RequestedCurrency != "EUR" && CheckRatesRequest.GeneralInfo.RequestedCurrency != "HKD")
                     ConversionRate = CheckRatesRequest.CurrencyConversion.Where(x => x.FromCurrency == "GBP").FirstOrDefault().CurrentConversionFactor;
 
                 XmlDocument preBookRef = new XmlDocument();
