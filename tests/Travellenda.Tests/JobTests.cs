@@ -76,9 +76,8 @@ namespace Travellenda.Tests
         public void CheckRatesGivesThePriceAndCancellationPolicies()
         {
             HotelSearchRQ search = Requests.SearchRQ("1001");
-            IHotel hotel = new HotelSources.Travellenda();
 
-            CheckRatesRS rates = Common.Deserialize<CheckRatesRS>(hotel.CheckRates(Requests.CheckRatesRQ(search, Requests.RoomOnlyCode(search))));
+            CheckRatesRS rates = Common.Deserialize<CheckRatesRS>(Requests.Hotel().CheckRates(Requests.CheckRatesRQ(search, Requests.RoomOnlyCode(search))));
 
             Assert.Equal("Success", rates.Status);
             Assert.Equal("160.00", rates.TotalAmount);
@@ -90,9 +89,8 @@ namespace Travellenda.Tests
         public void BookConfirmsTheRoomsWithTheSupplier()
         {
             HotelSearchRQ search = Requests.SearchRQ("1001");
-            IHotel hotel = new HotelSources.Travellenda();
 
-            HotelBookRS booking = Common.Deserialize<HotelBookRS>(hotel.Book(Requests.BookRQ(search, Requests.RoomOnlyCode(search))));
+            HotelBookRS booking = Common.Deserialize<HotelBookRS>(Requests.Hotel().Book(Requests.BookRQ(search, Requests.RoomOnlyCode(search))));
 
             Assert.Equal("Success", booking.Status);
             Assert.Matches("^8[0-9]{5}$", booking.SupplierRef);
@@ -103,15 +101,14 @@ namespace Travellenda.Tests
         public void CancelBookingCancelsItOnce()
         {
             HotelSearchRQ search = Requests.SearchRQ("1001");
-            IHotel hotel = new HotelSources.Travellenda();
-            HotelBookRS booking = Common.Deserialize<HotelBookRS>(hotel.Book(Requests.BookRQ(search, Requests.RoomOnlyCode(search))));
+            HotelBookRS booking = Common.Deserialize<HotelBookRS>(Requests.Hotel().Book(Requests.BookRQ(search, Requests.RoomOnlyCode(search))));
             HotelCancelRQRS cancel = new HotelCancelRQRS { TraceId = search.TraceId, FileBookingId = booking.FileBookingId, SupplierRef = booking.SupplierRef, AgentSupplierMapping = Requests.Mapping() };
 
-            HotelCancelRQRS cancelled = Common.Deserialize<HotelCancelRQRS>(hotel.CancelBookingRQRS(cancel));
+            HotelCancelRQRS cancelled = Common.Deserialize<HotelCancelRQRS>(Requests.Hotel().CancelBookingRQRS(cancel));
 
             Assert.Equal("Confirmed", cancelled.CancelStatus);
             Assert.Equal(booking.SupplierRef, cancelled.CancelId);
-            Assert.Equal(string.Empty, hotel.CancelBookingRQRS(cancel));
+            Assert.Equal(string.Empty, Requests.Hotel().CancelBookingRQRS(cancel));
         }
     }
 }

@@ -34,18 +34,24 @@ namespace Travellenda.Tests
             };
         }
 
+        /// <summary>
+        /// A new Travellenda for each call, as the API makes it.
+        /// </summary>
+        public static IHotel Hotel()
+        {
+            return new HotelSources.Travellenda();
+        }
+
         public static HotelSearchRS Search(HotelSearchRQ request)
         {
             HotelSearchRS response = new HotelSearchRS { HotelStays = new List<HotelStay>(), Filter = new Filter() };
-            IHotel hotel = new HotelSources.Travellenda();
-            hotel.Search(request, ref response);
+            Hotel().Search(request, ref response);
             return response;
         }
 
         public static HotelRoomRS Price(HotelSearchRQ request, string hotelId)
         {
-            IHotel hotel = new HotelSources.Travellenda();
-            return Common.Deserialize<HotelRoomRS>(hotel.Price(request, hotelId));
+            return Common.Deserialize<HotelRoomRS>(Hotel().Price(request, hotelId));
         }
 
         /// <summary>
