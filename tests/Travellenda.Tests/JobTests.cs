@@ -26,7 +26,7 @@ namespace Travellenda.Tests
             Assert.Equal(120.00m, parkLane.OriginalAmount);
             Assert.Equal("Discount:GBP12.00", parkLane.BasicPropertyInfo.Offer);
             Assert.Equal("RO,BB,HB", response.Filter.Meals);
-            Assert.Equal("4,3", response.Filter.HotelRating);
+            Assert.Equal("3.5,3", response.Filter.HotelRating);
         }
 
         [Fact]

@@ -52,7 +52,9 @@ namespace Travellenda.Tests
             HotelSearchRQ search = Requests.SearchRQ("1001", "AED");
             search.CurrencyConversion = new List<CurrencyConversion> { new CurrencyConversion { FromCurrency = "GBP", CurrentConversionFactor = 4.5m } };
 
-            Assert.Equal(720.00m, Requests.Search(search).HotelStays[0].TotalAmount);
+            List<HotelStay> stays = Requests.Search(search).HotelStays;
+            Assert.Equal(720.00m, stays[0].TotalAmount);
+            Assert.Equal((486.00m, 540.00m), (stays[1].TotalAmount, stays[1].OriginalAmount));
             Assert.Contains("<Currency>GBP</Currency>", Audit.FetchHotelXml("TL/Search/RQ_" + search.TraceId, ""));
             Assert.Equal(720.00m, Requests.Price(search, "900001|50001").RoomTypes[0].TotalPrice);
             Assert.Equal("720.00", Common.Deserialize<CheckRatesRS>(Requests.Hotel().CheckRates(Requests.CheckRatesRQ(search, Requests.RoomOnlyCode(search)))).TotalAmount);
@@ -90,6 +92,7 @@ namespace Travellenda.Tests
         {
             Guest[] childs = { new Guest { Title = "Miss", FirstName = "Amy", LastName = "Smith" }, new Guest { Title = "mr.", FirstName = "Tom", LastName = "Smith" } };
             XmlDocument booking = new XmlDocument();
+            Requests.Search(Requests.SearchRQ("1001"));
 
             booking.LoadXml(new HotelSources.Travellenda().GetBookingRQ(Requests.BookRQ(Requests.SearchRQ("1001"), "5000102|700001|2|1|1|x", childs)));
 
@@ -97,6 +100,8 @@ namespace Travellenda.Tests
             Assert.Equal(new[] { "John", "Jane", "Tom" }, booking.SelectNodes("//AdultName/FirstName").Cast<XmlNode>().Select(n => n.InnerText));
             Assert.Equal("Amy", booking.SelectSingleNode("//ChildName/FirstName").InnerText);
             Assert.Equal("5000102", booking.SelectSingleNode("//Room/RoomId").InnerText);
+            // A new connector carries no account that another connector's call fetched.
+            Assert.Equal(string.Empty, booking.SelectSingleNode("//Username").InnerText);
         }
     }
 }

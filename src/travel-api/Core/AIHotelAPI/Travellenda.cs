@@ -20,8 +20,8 @@ namespace HotelSources
         #region membervariables
 
         private HotelSearchRQ _searchRequest;
-        public static string _userName = string.Empty;
-        public static string _password = string.Empty;
+        public string _userName = string.Empty;
+        public string _password = string.Empty;
         public static string HotelActionURL = "http://xml5.travellanda.com/xmlv1";
 
         private string traceid = string.Empty;
@@ -422,7 +422,7 @@ namespace HotelSources
                                 {
                                     hInfo.BasicPropertyInfo.StarRating = HotelProperty.GetStarRating(root.InnerText);
 
-                                    if (response.Filter.HotelRating == null || !response.Filter.HotelRating.Contains(hInfo.BasicPropertyInfo.StarRating))
+                                    if (!string.IsNullOrEmpty(hInfo.BasicPropertyInfo.StarRating) && (response.Filter.HotelRating == null || !response.Filter.HotelRating.Split(',').Contains(hInfo.BasicPropertyInfo.StarRating)))
                                         response.Filter.HotelRating += (!string.IsNullOrEmpty(response.Filter.HotelRating) ? "," : "") + hInfo.BasicPropertyInfo.StarRating;
                                 }
 
@@ -461,7 +461,7 @@ namespace HotelSources
                                         if (root != null)
                                         {
                                             hInfo.BasicPropertyInfo.Offer = "Discount:" + _searchRequest.GeneralInfo.RequestedCurrency + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2).ToString();
-                                            hInfo.OriginalAmount = roomPrice + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2);
+                                            hInfo.OriginalAmount = Math.Round((roomPrice * ConversionRate), 2) + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2);
                                         }
                                     }
                                 }

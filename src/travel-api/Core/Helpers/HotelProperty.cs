@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 
 namespace HotelBookingEngine
 {
@@ -22,7 +23,7 @@ namespace HotelBookingEngine
             hotelStay.BasicPropertyInfo.HotelCode = row["GTHotelId"] + "|" + supplierHotelId;
             hotelStay.BasicPropertyInfo.HotelName = row["HotelName"].ToString();
             hotelStay.BasicPropertyInfo.StarRating = GetStarRating(row["StarRating"].ToString());
-            if (response.Filter.HotelRating == null || !response.Filter.HotelRating.Contains(hotelStay.BasicPropertyInfo.StarRating))
+            if (!string.IsNullOrEmpty(hotelStay.BasicPropertyInfo.StarRating) && (response.Filter.HotelRating == null || !response.Filter.HotelRating.Split(',').Contains(hotelStay.BasicPropertyInfo.StarRating)))
                 response.Filter.HotelRating += (!string.IsNullOrEmpty(response.Filter.HotelRating) ? "," : "") + hotelStay.BasicPropertyInfo.StarRating;
         }
 
