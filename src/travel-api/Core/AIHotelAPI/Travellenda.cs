@@ -527,21 +527,21 @@ namespace HotelSources
                 XmlNodeList nodeRSList = priceRef.SelectNodes("HotelResults/Response");
                 foreach (XmlNode nodeRS in nodeRSList)
                 {
-                    XmlNode hotel = nodeRS.SelectSingleNode("Body/HotelsReturned");
+                    XmlNode hotelsReturned = nodeRS.SelectSingleNode("Body/HotelsReturned");
 
 
                     if (_searchRequest.GeneralInfo.RequestedCurrency != "GBP" && _searchRequest.GeneralInfo.RequestedCurrency != "USD" && _searchRequest.GeneralInfo.RequestedCurrency != "EUR" && _searchRequest.GeneralInfo.RequestedCurrency != "HKD")
                         ConversionRate = _searchRequest.CurrencyConversion.Where(x => x.FromCurrency == "GBP").FirstOrDefault().CurrentConversionFactor;
 
-                    if (hotel != null && Convert.ToInt32(hotel.InnerText) > 0)
+                    if (hotelsReturned != null && Convert.ToInt32(hotelsReturned.InnerText) > 0)
                     {
                         XmlNodeList hotels = priceRef.SelectNodes("//Hotel");
 
-                        foreach (XmlNode roomsNode in hotels)
+                        foreach (XmlNode hotelNode in hotels)
                         {
-                            if (roomsNode.SelectSingleNode("HotelId").InnerText == hotelIds[1])
+                            if (hotelNode.SelectSingleNode("HotelId").InnerText == hotelIds[1])
                             {
-                                priceRS.HotelCode = roomsNode.SelectSingleNode("HotelId").InnerText;
+                                priceRS.HotelCode = hotelNode.SelectSingleNode("HotelId").InnerText;
 
                                 HotelStaticData hotelData = new HotelStaticData();
                                 hotelData.GTHotelId = hotelIds[0];
@@ -551,12 +551,12 @@ namespace HotelSources
                                 if (_searchRequest.dsHotelData != null)
                                     HotelProperty.GetHotelData(ref priceRS, _searchRequest.dsHotelData, ref hotelamenity, ref otherFacilities);
 
-                                XmlNode root = roomsNode.SelectSingleNode("HotelName");
+                                XmlNode root = hotelNode.SelectSingleNode("HotelName");
                                 if (root != null)
                                     if (string.IsNullOrEmpty(priceRS.HotelName))
                                         priceRS.HotelName = root.InnerText;
                                
-                                root = roomsNode.SelectSingleNode("StarRating");
+                                root = hotelNode.SelectSingleNode("StarRating");
                                 if (root != null)
                                     if (string.IsNullOrEmpty(priceRS.StarRating))
                                         priceRS.StarRating = HotelProperty.GetStarRating(root.InnerText);
@@ -568,14 +568,14 @@ namespace HotelSources
                                 priceRS.CountryCode = _searchRequest.Request.HotelCity.CountryCode;
 
 
-                                List<string> roomMealTypes = new List<string>();
+                                List<string> roomNames = new List<string>();
                                 List<string> roomMealInfo = new List<string>();
                                 RoomsType roomInfo_2 = new RoomsType();
                                 hrInfo = new List<RoomsType>();
                                 RoomsType roomInformation = new RoomsType();
                                             
-                                XmlNodeList optionsList = roomsNode.SelectNodes("Options/Option");
-                                foreach (XmlNode rooms in roomsNode.SelectNodes("Options/Option"))
+                                XmlNodeList optionsList = hotelNode.SelectNodes("Options/Option");
+                                foreach (XmlNode optionNode in hotelNode.SelectNodes("Options/Option"))
                                 {
                                     roomAmenity = string.Empty;
                                     roomInformation = new RoomsType();
@@ -583,45 +583,45 @@ namespace HotelSources
                                     roomInformation.CheckCNX = true;
                                     roomInformation.CheckRatesMandatory = false;
                                     roomMealInfo = new List<string>();
-                                    roomMealTypes = new List<string>();
+                                    roomNames = new List<string>();
                                     for (int r = 0; r < _searchRequest.Request.Rooms.Length; r++)
                                     {
-                                        root = rooms.SelectSingleNode("BoardType");
+                                        root = optionNode.SelectSingleNode("BoardType");
                                         if (root != null && !string.IsNullOrEmpty(root.InnerText))
                                             roomMealInfo.Add(MapHotelBoardBasis.GetMappedBoardBasis(root.InnerText));
                                     }
-                                    if(roomMealInfo.All(x => x.Contains(rooms.SelectSingleNode("BoardType").InnerText)))
-                                        roomInformation.FilterMealType = MapHotelBoardBasis.GetMappedBoardBasis(rooms.SelectSingleNode("BoardType").InnerText.ToUpper());
+                                    if(roomMealInfo.All(x => x.Contains(optionNode.SelectSingleNode("BoardType").InnerText)))
+                                        roomInformation.FilterMealType = MapHotelBoardBasis.GetMappedBoardBasis(optionNode.SelectSingleNode("BoardType").InnerText.ToUpper());
 
                                     roomInformation.BoardBasis = HotelRoomsInfo.GetHotelRoomInfo(roomMealInfo);
-                                    roomInformation.TotalPrice = Math.Round((Convert.ToDecimal(rooms.SelectSingleNode("TotalPrice ").InnerText) * ConversionRate), 2);
+                                    roomInformation.TotalPrice = Math.Round((Convert.ToDecimal(optionNode.SelectSingleNode("TotalPrice ").InnerText) * ConversionRate), 2);
 
-                                    root = rooms.SelectSingleNode("DealName");
+                                    root = optionNode.SelectSingleNode("DealName");
                                     if (root != null)
                                         roomInformation.FreeText = root.InnerText;
 
-                                    root = rooms.SelectSingleNode("DiscountApplied");
+                                    root = optionNode.SelectSingleNode("DiscountApplied");
                                     if(root != null && !string.IsNullOrEmpty(root.InnerText))
                                     {
                                         offer = "Discount:" + _searchRequest.GeneralInfo.RequestedCurrency.ToUpper() + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2).ToString(); ;
                                         roomInformation.Offer = offer;
                                         roomInformation.OriginalAmount = roomInformation.TotalPrice + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2);
                                     }
-                                    XmlNodeList roomsList = rooms.SelectNodes("Rooms/Room");
+                                    XmlNodeList roomsList = optionNode.SelectNodes("Rooms/Room");
                                     foreach (XmlNode roomNode in roomsList)
                                     {
                                         root = roomNode.SelectSingleNode("RoomName");
                                         if(root != null && !string.IsNullOrEmpty(root.InnerText))                                        
-                                            roomMealTypes.Add(root.InnerText.ToUpper().Split(',')[0] + (root.InnerText.ToUpper().Split(',').Length > 2 ? " - " + root.InnerText.ToUpper().Split(',')[root.InnerText.ToUpper().Split(',').Length - 1] : ""));
+                                            roomNames.Add(root.InnerText.ToUpper().Split(',')[0] + (root.InnerText.ToUpper().Split(',').Length > 2 ? " - " + root.InnerText.ToUpper().Split(',')[root.InnerText.ToUpper().Split(',').Length - 1] : ""));
 
                                         roomInfo = roomNode.SelectSingleNode("RoomId").InnerText;
-                                        roomInformation.RoomTypeCode += (string.IsNullOrEmpty(roomInformation.RoomTypeCode) ? "" : "^") + roomNode.SelectSingleNode("RoomId").InnerText + "|" + rooms.SelectSingleNode("OptionId").InnerText + "|" + roomNode.SelectSingleNode("NumAdults").InnerText + "|" + roomNode.SelectSingleNode("NumChildren").InnerText;
+                                        roomInformation.RoomTypeCode += (string.IsNullOrEmpty(roomInformation.RoomTypeCode) ? "" : "^") + roomNode.SelectSingleNode("RoomId").InnerText + "|" + optionNode.SelectSingleNode("OptionId").InnerText + "|" + roomNode.SelectSingleNode("NumAdults").InnerText + "|" + roomNode.SelectSingleNode("NumChildren").InnerText;
                                     }
-                                    roomInformation.RoomTypeCode += "|" + priceRS.SourceId + "|" + GetInfo(rooms.SelectSingleNode("TotalPrice ").InnerText, priceRef.SelectSingleNode("HotelResults/Response/Body/Currency").InnerText);
+                                    roomInformation.RoomTypeCode += "|" + priceRS.SourceId + "|" + GetInfo(optionNode.SelectSingleNode("TotalPrice ").InnerText, priceRef.SelectSingleNode("HotelResults/Response/Body/Currency").InnerText);
                                     roomInformation.RoomAmenities = hotelamenity;
 
                                     roomInformation.OtherFacilities = otherFacilities;
-                                    roomInformation.RoomType = HotelRoomsInfo.GetHotelRoomInfo(roomMealTypes);
+                                    roomInformation.RoomType = HotelRoomsInfo.GetHotelRoomInfo(roomNames);
 
                                     if (!string.IsNullOrEmpty(meal))
                                     {
@@ -876,59 +876,59 @@ namespace HotelSources
                         string totalAmount = preBookNode.SelectSingleNode("TotalPrice").InnerText;
 
                         //Adding policies in checkRates section
-                        CancelPenaltiesType _cnxPlicies = new CancelPenaltiesType();
+                        CancelPenaltiesType cancelPolicies = new CancelPenaltiesType();
                         XmlNodeList _policies = preBookNode.SelectNodes("Policies/Policy");
 
-                        List<CancelPenaltyType> pniceList = new List<CancelPenaltyType>();
+                        List<CancelPenaltyType> mergedPenalties = new List<CancelPenaltyType>();
                             List<CancelPenaltyType> policyList = new List<CancelPenaltyType>();
-                            CancelPenaltyType ssMark = new CancelPenaltyType();
+                            CancelPenaltyType penalty = new CancelPenaltyType();
                             AmountPercentType amount = new AmountPercentType();
 
                             if (_policies != null && _policies.Count > 0)
                             {
                                 string supplierdeadline = string.Empty;
-                                List<CancelPenaltyType> pnice = new List<CancelPenaltyType>();
+                                List<CancelPenaltyType> deadlinePenalties = new List<CancelPenaltyType>();
                                 #region standard policies details
                                 int policyCount = 0;
                                 supplierdeadline = preBookNode.SelectSingleNode("CancellationDeadline").InnerText;
                                 if (DateTime.Now.Date.ToString("dd-MM-yyyy") == Convert.ToDateTime(supplierdeadline).ToString("dd-MM-yyyy"))
                                 {
-                                    ssMark = new CancelPenaltyType();
+                                    penalty = new CancelPenaltyType();
                                     amount = new AmountPercentType();
                                     amount.Amount = (Convert.ToDecimal(totalAmount) * ConversionRate);
                                     amount.BasisType = AmountPercentTypeBasisType.FlatRate;
-                                    ssMark.AmountPercent = amount;
-                                    ssMark.Start = DateTime.Now.Date;
-                                    ssMark.End = DateTime.Now.Date;
-                                    policyList.Add(ssMark);
+                                    penalty.AmountPercent = amount;
+                                    penalty.Start = DateTime.Now.Date;
+                                    penalty.End = DateTime.Now.Date;
+                                    policyList.Add(penalty);
                                 }
                                 else
                                 {
                                     foreach (XmlNode policyNode in _policies)
                                     {
-                                        ssMark = new CancelPenaltyType();
+                                        penalty = new CancelPenaltyType();
                                         amount = new AmountPercentType();
-                                        CancelPenaltyType cnxPolicies = new CancelPenaltyType();
-                                        cnxPolicies.AmountPercent = new AmountPercentType();
+                                        CancelPenaltyType deadlinePenalty = new CancelPenaltyType();
+                                        deadlinePenalty.AmountPercent = new AmountPercentType();
                                         #region Deadline
 
                                         switch (policyNode.SelectSingleNode("Type").InnerText)
                                         {
                                             case "Nights":
-                                                cnxPolicies.AmountPercent.BasisType = AmountPercentTypeBasisType.NightsBasis;
-                                                cnxPolicies.AmountPercent.NmbrOfNights = (int)Convert.ToInt16(policyNode.SelectSingleNode("Value").InnerText.Trim());
+                                                deadlinePenalty.AmountPercent.BasisType = AmountPercentTypeBasisType.NightsBasis;
+                                                deadlinePenalty.AmountPercent.NmbrOfNights = (int)Convert.ToInt16(policyNode.SelectSingleNode("Value").InnerText.Trim());
                                                 amount.Amount = Math.Round(Convert.ToDecimal(totalAmount) * ConversionRate, 2);
                                                 break;
 
                                             case "Percentage":
-                                                cnxPolicies.AmountPercent.Percent = Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText);
-                                                cnxPolicies.AmountPercent.BasisType = AmountPercentTypeBasisType.Percent;
+                                                deadlinePenalty.AmountPercent.Percent = Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText);
+                                                deadlinePenalty.AmountPercent.BasisType = AmountPercentTypeBasisType.Percent;
                                                 amount.Amount = Math.Round(Convert.ToDecimal(totalAmount) * ConversionRate, 2) * Math.Round(Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText)) / Math.Round(Convert.ToDecimal(100));
                                                 break;
 
                                             case "Amount":
-                                                cnxPolicies.AmountPercent.Amount = Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText) * ConversionRate;
-                                                cnxPolicies.AmountPercent.BasisType = AmountPercentTypeBasisType.FlatRate;
+                                                deadlinePenalty.AmountPercent.Amount = Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText) * ConversionRate;
+                                                deadlinePenalty.AmountPercent.BasisType = AmountPercentTypeBasisType.FlatRate;
                                                 amount.Amount = Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText) * ConversionRate;
                                                 break;
                                         }
@@ -950,12 +950,12 @@ namespace HotelSources
                                         #endregion
 
                                         amount.BasisType = AmountPercentTypeBasisType.FlatRate;
-                                        ssMark.AmountPercent = amount;
-                                        ssMark.Start = Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline);
-                                        ssMark.End = Convert.ToDateTime(policyEndDate).Date.AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyEndDate).Date.AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline);
-                                        policyList.Add(ssMark);
+                                        penalty.AmountPercent = amount;
+                                        penalty.Start = Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline);
+                                        penalty.End = Convert.ToDateTime(policyEndDate).Date.AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyEndDate).Date.AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline);
+                                        policyList.Add(penalty);
 
-                                        CancelPolicy.getCancelPolicyDeadLine(ref cnxPolicies, CheckRatesRequest.Agent, Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText), policyEndDate, this.traceid, "Travellanda", ref pnice);
+                                        CancelPolicy.getCancelPolicyDeadLine(ref deadlinePenalty, CheckRatesRequest.Agent, Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText), policyEndDate, this.traceid, "Travellanda", ref deadlinePenalties);
                                         policyCount++;
                                     }
                                 }
@@ -965,14 +965,14 @@ namespace HotelSources
                                 DateTime fDate = policyList[0].Start;
                                 if (fDate >= DateTime.Now.Date)
                                 {
-                                    ssMark = new CancelPenaltyType();
+                                    penalty = new CancelPenaltyType();
                                     amount = new AmountPercentType();
                                     amount.Amount = Convert.ToDecimal(0) * ConversionRate;
                                     amount.BasisType = AmountPercentTypeBasisType.FlatRate;
-                                    ssMark.AmountPercent = amount;
-                                    ssMark.Start = Convert.ToDateTime(DateTime.Now.Date);
-                                    ssMark.End = Convert.ToDateTime(policyList[0].Start).Date.AddDays(-1);
-                                    policyList.Add(ssMark);
+                                    penalty.AmountPercent = amount;
+                                    penalty.Start = Convert.ToDateTime(DateTime.Now.Date);
+                                    penalty.End = Convert.ToDateTime(policyList[0].Start).Date.AddDays(-1);
+                                    policyList.Add(penalty);
                                     policyList = policyList.OrderBy(o => o.Start).ToList();
                                 }
 
@@ -980,7 +980,7 @@ namespace HotelSources
                                 {
                                     if (i == 0)
                                     {
-                                        pniceList.Add(policyList[i]);
+                                        mergedPenalties.Add(policyList[i]);
                                     }
                                     else
                                     {
@@ -989,29 +989,29 @@ namespace HotelSources
                                             if (policyList[i].Start.Date < policyList[i].End.Date)
                                             {
                                                 policyList[i].End = policyList[i].End;
-                                                pniceList.Add(policyList[i]);
+                                                mergedPenalties.Add(policyList[i]);
                                             }
                                         }
                                         else
                                         {
-                                            pniceList[pniceList.Count - 1].End = policyList[i].End;
+                                            mergedPenalties[mergedPenalties.Count - 1].End = policyList[i].End;
                                         }
                                     }
                                 }
                                 policyList.Clear();
-                                policyList = pniceList;
+                                policyList = mergedPenalties;
                                 #endregion
                                 #endregion standard policies details
 
                                 if (policyList != null && policyList.Count > 0)
                                 {
                                     policyList = policyList.Where(o => o.AmountPercent.Amount != 0).ToList();
-                                    _cnxPlicies.CancelPenalties = policyList.ToArray();
+                                    cancelPolicies.CancelPenalties = policyList.ToArray();
                                 }
                                 else
-                                { CancelPolicy.getDefaultCancelPolicy(ref _cnxPlicies, this._searchRequest.Request.StayDateRange.End); }
+                                { CancelPolicy.getDefaultCancelPolicy(ref cancelPolicies, this._searchRequest.Request.StayDateRange.End); }
 
-                                _cnxPlicies.CancelPenalties.Where(x => x.AmountPercent != null).ToList().ForEach(x => x.AmountPercent.Amount = Convert.ToDecimal(response.TotalAmount));
+                                cancelPolicies.CancelPenalties.Where(x => x.AmountPercent != null).ToList().ForEach(x => x.AmountPercent.Amount = Convert.ToDecimal(response.TotalAmount));
 
                                 if (!string.IsNullOrEmpty(supplierdeadline))
                                 {
@@ -1023,7 +1023,7 @@ namespace HotelSources
                                         {
                                             if (CheckRatesRequest.Accommodation.RoomTypeCode == htlRoomRS.RoomTypes[_rms].RoomTypeCode)
                                             {
-                                                htlRoomRS.RoomTypes[_rms].CancelPolicies = _cnxPlicies;
+                                                htlRoomRS.RoomTypes[_rms].CancelPolicies = cancelPolicies;
                                                 if (totalAmount != EncryptDecryptData.Decode(CheckRatesRequest.Accommodation.RoomTypeCode.Split('|')[CheckRatesRequest.Accommodation.RoomTypeCode.Split('|').Length - 1]).Split('|')[0])
                                                     htlRoomRS.RoomTypes[_rms].TotalPrice = Convert.ToDecimal(response.TotalAmount);
                                                 break;
@@ -1044,7 +1044,7 @@ namespace HotelSources
                                 }
                             }
 
-                        response.CancelPolicies = _cnxPlicies;
+                        response.CancelPolicies = cancelPolicies;
                         try
                         {
                             XmlNodeList infoNodeList = preBookNode.SelectNodes("Restrictions/Restriction");
@@ -1149,14 +1149,14 @@ namespace HotelSources
             bookingRQ.Append("<RequestType>HotelBooking</RequestType>");
             bookingRQ.Append("</Head>");
             bookingRQ.Append("<Body>");
-            string[] hotelIds = BookRequest.Accommodation.RoomTypeCode.Split('^');
-            bookingRQ.Append("<OptionId>" + hotelIds[0].Split('|')[1].ToString() + "</OptionId>");
+            string[] roomCodes = BookRequest.Accommodation.RoomTypeCode.Split('^');
+            bookingRQ.Append("<OptionId>" + roomCodes[0].Split('|')[1].ToString() + "</OptionId>");
             bookingRQ.Append("<YourReference>" + BookRequest.FileBookingId + "</YourReference>");
             bookingRQ.Append("<Rooms>");
             for (int i = 0; i <= BookRequest.Rooms.Length - 1; i++)
             {
                 bookingRQ.Append("<Room>");
-                bookingRQ.Append("<RoomId>" + hotelIds[i].Split('|')[0].ToString() + "</RoomId>");
+                bookingRQ.Append("<RoomId>" + roomCodes[i].Split('|')[0].ToString() + "</RoomId>");
                 bookingRQ.Append("<PaxNames>");
                 for (int t = 0; t <= BookRequest.Rooms[i].Adults.Length - 1; t++)
                 {
@@ -1172,7 +1172,7 @@ namespace HotelSources
                     StringBuilder childs = new StringBuilder();
                     for (int j = 0; j <= BookRequest.Rooms[i].Childs.Length - 1; j++)
                     {
-                        if (Convert.ToInt32(hotelIds[i].Split('|')[3]) > 0 && noOfChildrenMakingAdults <= Convert.ToInt32(hotelIds[i].Split('|')[3]))
+                        if (Convert.ToInt32(roomCodes[i].Split('|')[3]) > 0 && noOfChildrenMakingAdults <= Convert.ToInt32(roomCodes[i].Split('|')[3]))
                         {
                             childs.Append("<ChildName>");
                             childs.Append("<FirstName>" + BookRequest.Rooms[i].Childs[j].FirstName + "</FirstName>");
