@@ -384,10 +384,7 @@ namespace HotelSources
                     if (_searchRequest.GeneralInfo.RequestedCurrency != "GBP" && _searchRequest.GeneralInfo.RequestedCurrency != "USD" && _searchRequest.GeneralInfo.RequestedCurrency != "EUR" && _searchRequest.GeneralInfo.RequestedCurrency != "HKD")
                         ConversionRate = _searchRequest.CurrencyConversion.Where(x => x.FromCurrency == "GBP").FirstOrDefault().CurrentConversionFactor;
 
-                    // get all hotels
-                    List<string> hotels = new List<string>();
                     decimal roomPrice = 0;
-                    string roomPriceInString = string.Empty;
                     string total = string.Empty;
                     string mealtype = string.Empty;
                     string cheapestMealtype = string.Empty;
@@ -427,7 +424,6 @@ namespace HotelSources
                                 }
 
                             roomPrice = 0;
-                            roomPriceInString = string.Empty;
                             total = string.Empty;
                             mealtype = string.Empty;
                             cheapestMealtype = string.Empty;
@@ -506,24 +502,16 @@ namespace HotelSources
                 }
                 
                 RoomStayCandidatesType[] roomCandidates = _searchRequest.Request.Rooms;
-                string roomAmenity = string.Empty;
-                string roomInfo = string.Empty;
-                string hoteldetail = string.Empty;
                 HotelRoomRS priceRS = new HotelRoomRS();
                 List<RoomsType> hrInfo = new List<RoomsType>();
-                List<RoomsType> filteredRoomTypes = null;
-                List<RoomsType> allRoomTypes = new List<RoomsType>();
                 BasicAmenity hotelamenity = new BasicAmenity();
                 string otherFacilities = string.Empty;
-                string offer = string.Empty;
                 XmlDocument priceRef = new XmlDocument();
                 priceRef.LoadXml(pPriceRS);
-                Image images = new Image();
                 priceRS.EchoToken = _searchRequest.EchoToken;
                 priceRS.TransactionIdentifier = this.traceid;
                 priceRS.TimeStamp = DateTime.Now;
                 priceRS.SourceId = (int)HotelBookingEngine.HotelSource.TL;
-                Request rqSearch = _searchRequest.Request;
                 XmlNodeList nodeRSList = priceRef.SelectNodes("HotelResults/Response");
                 foreach (XmlNode nodeRS in nodeRSList)
                 {
@@ -570,14 +558,11 @@ namespace HotelSources
 
                                 List<string> roomNames = new List<string>();
                                 List<string> roomMealInfo = new List<string>();
-                                RoomsType roomInfo_2 = new RoomsType();
                                 hrInfo = new List<RoomsType>();
                                 RoomsType roomInformation = new RoomsType();
                                             
-                                XmlNodeList optionsList = hotelNode.SelectNodes("Options/Option");
                                 foreach (XmlNode optionNode in hotelNode.SelectNodes("Options/Option"))
                                 {
-                                    roomAmenity = string.Empty;
                                     roomInformation = new RoomsType();
                                     roomInformation.Status = "CheckRates";
                                     roomInformation.CheckCNX = true;
@@ -603,8 +588,7 @@ namespace HotelSources
                                     root = optionNode.SelectSingleNode("DiscountApplied");
                                     if(root != null && !string.IsNullOrEmpty(root.InnerText))
                                     {
-                                        offer = "Discount:" + _searchRequest.GeneralInfo.RequestedCurrency.ToUpper() + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2).ToString(); ;
-                                        roomInformation.Offer = offer;
+                                        roomInformation.Offer = "Discount:" + _searchRequest.GeneralInfo.RequestedCurrency.ToUpper() + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2).ToString();
                                         roomInformation.OriginalAmount = roomInformation.TotalPrice + Math.Round((Convert.ToDecimal(root.InnerText) * ConversionRate), 2);
                                     }
                                     XmlNodeList roomsList = optionNode.SelectNodes("Rooms/Room");
@@ -614,7 +598,6 @@ namespace HotelSources
                                         if(root != null && !string.IsNullOrEmpty(root.InnerText))                                        
                                             roomNames.Add(root.InnerText.ToUpper().Split(',')[0] + (root.InnerText.ToUpper().Split(',').Length > 2 ? " - " + root.InnerText.ToUpper().Split(',')[root.InnerText.ToUpper().Split(',').Length - 1] : ""));
 
-                                        roomInfo = roomNode.SelectSingleNode("RoomId").InnerText;
                                         roomInformation.RoomTypeCode += (string.IsNullOrEmpty(roomInformation.RoomTypeCode) ? "" : "^") + roomNode.SelectSingleNode("RoomId").InnerText + "|" + optionNode.SelectSingleNode("OptionId").InnerText + "|" + roomNode.SelectSingleNode("NumAdults").InnerText + "|" + roomNode.SelectSingleNode("NumChildren").InnerText;
                                     }
                                     roomInformation.RoomTypeCode += "|" + priceRS.SourceId + "|" + GetInfo(optionNode.SelectSingleNode("TotalPrice ").InnerText, priceRef.SelectSingleNode("HotelResults/Response/Body/Currency").InnerText);
@@ -1254,9 +1237,7 @@ namespace HotelSources
 
         private string GetInfo(string total, string currency)
         {
-            string dorlalor = string.Empty;
-            dorlalor = total + "|" + currency + "|supplierdeadline";
-            return HotelBookingEngine.EncryptDecryptData.Encode(dorlalor);
+            return HotelBookingEngine.EncryptDecryptData.Encode(total + "|" + currency + "|supplierdeadline");
         }
 
         private static string HideCredentials(string requestXml)

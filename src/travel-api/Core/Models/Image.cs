@@ -1,6 +1,0 @@
-namespace HotelBookingEngine
-{
-    public class Image
-    {
-    }
-}
