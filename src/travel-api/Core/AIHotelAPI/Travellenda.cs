@@ -282,7 +282,7 @@ namespace HotelSources
             {
                 requestXml.Append("<Room>");
                 requestXml.Append("<NumAdults>" + room.GuestCounts.Where(a => a.PaxCode == "10").First().Count.ToString() + "</NumAdults>");
-                if (Convert.ToInt32(room.GuestCounts.Where(a => a.PaxCode == "8").Count()) > 0)
+                if (room.GuestCounts.Where(a => a.PaxCode == "8").Count() > 0)
                 {
                     requestXml.Append("<Children>");
                     foreach (string child in room.GuestCounts.Where(x => x.PaxCode == "8").FirstOrDefault().Age.Split(','))
@@ -374,7 +374,7 @@ namespace HotelSources
                     );
                 }
 
-                XmlDocument _doc = new XmlDocument(); ;
+                XmlDocument _doc = new XmlDocument();
                 _doc.LoadXml(searchRS);
                 XmlNode root = _doc.SelectSingleNode("//Response/Body/Hotels/Hotel");
                 #endregion HashSet Filter Declaration
@@ -406,7 +406,7 @@ namespace HotelSources
 
                         if (!string.IsNullOrEmpty(hInfo.BasicPropertyInfo.HotelCode.Split('|')[0]))
                         {
-                            hInfo.BasicPropertyInfo.HotelCode += !string.IsNullOrEmpty(_searchRequest.Request.MealType) ? "|" + _searchRequest.Request.MealType.ToString() : "";
+                            hInfo.BasicPropertyInfo.HotelCode += !string.IsNullOrEmpty(_searchRequest.Request.MealType) ? "|" + _searchRequest.Request.MealType : "";
 
                             root = hotelNode.SelectSingleNode("HotelName");
                             if (root != null)
@@ -609,7 +609,7 @@ namespace HotelSources
                                     if (!string.IsNullOrEmpty(meal))
                                     {
                                         var matchedRooms = roomMealInfo
-                                                            .Where(o => meal.ToString().ToUpper().Split(',').Contains(MapHotelBoardBasis.GetMappedBoardBasis(o.ToUpper())))
+                                                            .Where(o => meal.ToUpper().Split(',').Contains(MapHotelBoardBasis.GetMappedBoardBasis(o.ToUpper())))
                                                             .ToList();
                                         if (roomCandidates.Count() == matchedRooms.Count())
                                             hrInfo.Add(roomInformation);
@@ -665,7 +665,7 @@ namespace HotelSources
                         try
                         {
                             Audit.SaveXml("TL/Cancel/RS_" + this.traceid, cancelRS, "");
-                            if (Convert.ToString(ConfigurationManager.AppSettings["IsSaveBookingLogs"]) == "1")
+                            if (ConfigurationManager.AppSettings["IsSaveBookingLogs"] == "1")
                                 Audit.CopyLogsByTraceId(this.traceid, CancelRequest.FileBookingId, "TL");
 
                             XmlDocument doc = new XmlDocument();
@@ -733,7 +733,7 @@ namespace HotelSources
 
                 using (HttpWebResponse resp = (HttpWebResponse)myReq.GetResponse())
                 {
-                    StreamReader streamReader = new StreamReader(resp.Headers.Get("Content-Encoding") != null && resp.Headers.Get("Content-Encoding").ToLower() == "gzip" ? (Stream)new GZipStream(resp.GetResponseStream(), CompressionMode.Decompress) : resp.GetResponseStream());
+                    StreamReader streamReader = new StreamReader(resp.Headers.Get("Content-Encoding") != null && resp.Headers.Get("Content-Encoding").ToLower() == "gzip" ? new GZipStream(resp.GetResponseStream(), CompressionMode.Decompress) : resp.GetResponseStream());
                     pSearchRS = streamReader.ReadToEnd().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
                     if (pSearchRS.Contains("ErrorText"))
                         return false;
@@ -768,7 +768,7 @@ namespace HotelSources
                     }
                     catch (Exception ex)
                     {
-                        Audit.Add(this.traceid, Core.EventType.CheckRates.ToString(), "error while generating book request: Exception - " + ex.Message.ToString(), ex.ToString(), "Travellanda", false, "", "", 0, 0);
+                        Audit.Add(this.traceid, Core.EventType.CheckRates.ToString(), "error while generating book request: Exception - " + ex.Message, ex.ToString(), "Travellanda", false, "", "", 0, 0);
                     }
                     if (GetSupplierRS(checkRatesRQ, ref checkRatesRS))
                     {
@@ -899,14 +899,14 @@ namespace HotelSources
                                         {
                                             case "Nights":
                                                 deadlinePenalty.AmountPercent.BasisType = AmountPercentTypeBasisType.NightsBasis;
-                                                deadlinePenalty.AmountPercent.NmbrOfNights = (int)Convert.ToInt16(policyNode.SelectSingleNode("Value").InnerText.Trim());
+                                                deadlinePenalty.AmountPercent.NmbrOfNights = Convert.ToInt16(policyNode.SelectSingleNode("Value").InnerText.Trim());
                                                 amount.Amount = Math.Round(Convert.ToDecimal(totalAmount) * ConversionRate, 2);
                                                 break;
 
                                             case "Percentage":
                                                 deadlinePenalty.AmountPercent.Percent = Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText);
                                                 deadlinePenalty.AmountPercent.BasisType = AmountPercentTypeBasisType.Percent;
-                                                amount.Amount = Math.Round(Convert.ToDecimal(totalAmount) * ConversionRate, 2) * Math.Round(Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText)) / Math.Round(Convert.ToDecimal(100));
+                                                amount.Amount = Math.Round(Convert.ToDecimal(totalAmount) * ConversionRate, 2) * Math.Round(Convert.ToDecimal(policyNode.SelectSingleNode("Value").InnerText)) / 100;
                                                 break;
 
                                             case "Amount":
@@ -934,8 +934,8 @@ namespace HotelSources
 
                                         amount.BasisType = AmountPercentTypeBasisType.FlatRate;
                                         penalty.AmountPercent = amount;
-                                        penalty.Start = Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline);
-                                        penalty.End = Convert.ToDateTime(policyEndDate).Date.AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyEndDate).Date.AddDays(-(double)CheckRatesRequest.Agent.PrePaymentDeadline);
+                                        penalty.Start = Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText).AddDays(-CheckRatesRequest.Agent.PrePaymentDeadline);
+                                        penalty.End = policyEndDate.Date.AddDays(-CheckRatesRequest.Agent.PrePaymentDeadline) < System.DateTime.Now.Date ? System.DateTime.Now.Date : policyEndDate.Date.AddDays(-CheckRatesRequest.Agent.PrePaymentDeadline);
                                         policyList.Add(penalty);
 
                                         CancelPolicy.getCancelPolicyDeadLine(ref deadlinePenalty, CheckRatesRequest.Agent, Convert.ToDateTime(policyNode.SelectSingleNode("From").InnerText), policyEndDate, this.traceid, "Travellanda", ref deadlinePenalties);
@@ -950,11 +950,11 @@ namespace HotelSources
                                 {
                                     penalty = new CancelPenaltyType();
                                     amount = new AmountPercentType();
-                                    amount.Amount = Convert.ToDecimal(0) * ConversionRate;
+                                    amount.Amount = 0 * ConversionRate;
                                     amount.BasisType = AmountPercentTypeBasisType.FlatRate;
                                     penalty.AmountPercent = amount;
-                                    penalty.Start = Convert.ToDateTime(DateTime.Now.Date);
-                                    penalty.End = Convert.ToDateTime(policyList[0].Start).Date.AddDays(-1);
+                                    penalty.Start = DateTime.Now.Date;
+                                    penalty.End = policyList[0].Start.Date.AddDays(-1);
                                     policyList.Add(penalty);
                                     policyList = policyList.OrderBy(o => o.Start).ToList();
                                 }
@@ -971,7 +971,6 @@ namespace HotelSources
                                         {
                                             if (policyList[i].Start.Date < policyList[i].End.Date)
                                             {
-                                                policyList[i].End = policyList[i].End;
                                                 mergedPenalties.Add(policyList[i]);
                                             }
                                         }
@@ -1089,7 +1088,7 @@ namespace HotelSources
                     Audit.HotelBookingLog(traceid, Core.EventType.BookHotel.ToString(), ex.Message, ex.ToString(), "Travellanda", false);
                 }
 
-                if (bookingRQ != string.Empty && Convert.ToString(ConfigurationManager.AppSettings["IsBookingLive"]) == "1" && GetSupplierRS(bookingRQ, ref bookingRS))
+                if (bookingRQ != string.Empty && ConfigurationManager.AppSettings["IsBookingLive"] == "1" && GetSupplierRS(bookingRQ, ref bookingRS))
                 {
                     try
                     {                        
@@ -1111,7 +1110,7 @@ namespace HotelSources
                     Audit.HotelBookingLog(traceid, Core.EventType.BookHotel.ToString(), "exception while supplier booking interation", "Request:-" + HideCredentials(bookingRQ) + " Response:-" + bookingRS, "Travellanda", false);
                 }
                 Audit.SaveXml("TL/Booking/RS_" + this.traceid, bookingRS, "");
-                if (Convert.ToString(ConfigurationManager.AppSettings["IsSaveBookingLogs"]) == "1")
+                if (ConfigurationManager.AppSettings["IsSaveBookingLogs"] == "1")
                     Audit.CopyLogsByTraceId(this.traceid, BookRequest.FileBookingId, "TL");
             }
             else
@@ -1133,13 +1132,13 @@ namespace HotelSources
             bookingRQ.Append("</Head>");
             bookingRQ.Append("<Body>");
             string[] roomCodes = BookRequest.Accommodation.RoomTypeCode.Split('^');
-            bookingRQ.Append("<OptionId>" + roomCodes[0].Split('|')[1].ToString() + "</OptionId>");
+            bookingRQ.Append("<OptionId>" + roomCodes[0].Split('|')[1] + "</OptionId>");
             bookingRQ.Append("<YourReference>" + BookRequest.FileBookingId + "</YourReference>");
             bookingRQ.Append("<Rooms>");
             for (int i = 0; i <= BookRequest.Rooms.Length - 1; i++)
             {
                 bookingRQ.Append("<Room>");
-                bookingRQ.Append("<RoomId>" + roomCodes[i].Split('|')[0].ToString() + "</RoomId>");
+                bookingRQ.Append("<RoomId>" + roomCodes[i].Split('|')[0] + "</RoomId>");
                 bookingRQ.Append("<PaxNames>");
                 for (int t = 0; t <= BookRequest.Rooms[i].Adults.Length - 1; t++)
                 {
